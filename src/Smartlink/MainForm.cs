@@ -26,6 +26,7 @@ namespace Smartpay.Eftpos.SDK.Smartlink
         public MainForm(String Path)
         {
             this.InitializeComponent();
+            this.CreateHandle();
 
             if (Path != "")
             {
