@@ -22,6 +22,7 @@ namespace Smartpay.Eftpos.SDK.Smartlink
         string sPathFlg = @"C:\Users\Public\Documents\DR14\SL\Flag.txt";
         String sLog = "";
         string posVersion = "ezPower 14";
+        System.Timers.Timer myTimer = new System.Timers.Timer();
 
         public MainForm(String Path)
         {
@@ -84,7 +85,6 @@ namespace Smartpay.Eftpos.SDK.Smartlink
             this.provider.OnPrint += new EventHandler<PrintEventArgs>(this.provider_OnPrint);
             this.provider.OnResponse += new EventHandler<ResponseEventArgs>(this.provider_OnResponse);
             this.SetText("Use Terminal");
-            System.Timers.Timer myTimer = new System.Timers.Timer();
             myTimer.Interval = 90000;
             myTimer.Start();
             myTimer.Elapsed += new System.Timers.ElapsedEventHandler((sender, e) => TimeOut());
@@ -122,7 +122,8 @@ namespace Smartpay.Eftpos.SDK.Smartlink
                     break;
 
                 default:
-                    aborterror();
+                    // Application.Exit only ends a running message loop, so answer once the form is loaded.
+                    this.Load += (sender, e) => aborterror();
                     break;
             }
 
@@ -175,6 +176,11 @@ namespace Smartpay.Eftpos.SDK.Smartlink
 
         private void provider_OnResponse(object sender, ResponseEventArgs e)
         {
+            if (!this.StopTimer())
+            {
+                return;
+            }
+
             this.SetText("Transaction Complete");
 
             StreamWriter swl = File.AppendText(sPathLog);
@@ -252,6 +258,11 @@ namespace Smartpay.Eftpos.SDK.Smartlink
 
         private void TimeOut()
         {
+            if (!this.StopTimer())
+            {
+                return;
+            }
+
             this.SetText("Timeout error");
 
             StreamWriter swl = File.AppendText(sPathLog);
@@ -277,6 +288,17 @@ namespace Smartpay.Eftpos.SDK.Smartlink
             swf.Close();
 
             Application.Exit();
+        }
+
+        // Stops the timer; false when the response or the timeout has already stopped it and answered.
+        private bool StopTimer()
+        {
+            lock (this.myTimer)
+            {
+                bool running = this.myTimer.Enabled;
+                this.myTimer.Stop();
+                return running;
+            }
         }
 
         private void SetText(string text)
