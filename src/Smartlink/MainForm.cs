@@ -224,7 +224,7 @@ namespace Smartpay.Eftpos.SDK.Smartlink
 
         private void WriteToLog(object sender, LogEventArgs e)
         {
-            sLog = sLog + String.Format("{0}: {1}", new object[] { e.Level, e.Text });
+            sLog = sLog + String.Format("{0}: {1}", e.Level, e.Text);
         }
 
         private void aborterror()
