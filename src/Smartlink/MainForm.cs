@@ -168,7 +168,7 @@ namespace Smartpay.Eftpos.SDK.Smartlink
                 int EndIndex = sBuffer.IndexOf(StrEnd);
                 if (EndIndex > 0)
                 {
-                    reading = sBuffer.Substring((StartIndex + (StrStart).Length), (EndIndex - (StartIndex + (StrStart).Length)));
+                    reading = sBuffer.Substring(StartIndex + StrStart.Length, EndIndex - (StartIndex + StrStart.Length));
                 }
             }
             return reading;
